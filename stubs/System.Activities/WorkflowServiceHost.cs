@@ -127,10 +127,14 @@ namespace System.ServiceModel.Activities
         internal void Reply(XElement body, string instanceId)
         {
             http.Response.SetCookie(new Cookie(CookieName, instanceId));
-            Message reply = Message.CreateMessage(Encoder.MessageVersion, headers.Action + "Response", body.CreateReader());
-            reply.Headers.RelatesTo = headers.MessageId;
             // A one-way message, one without a MessageID, is answered 202 with no body.
-            Answer(headers.MessageId == null ? 202 : 200, headers.MessageId == null ? null : reply);
+            Message reply = null;
+            if (headers.MessageId != null)
+            {
+                reply = Message.CreateMessage(Encoder.MessageVersion, headers.Action + "Response", body.CreateReader());
+                reply.Headers.RelatesTo = headers.MessageId;
+            }
+            Answer(reply == null ? 202 : 200, reply);
         }
 
         internal void Refuse(string reason) => Answer(500, Message.CreateMessage(Encoder.MessageVersion,
