@@ -92,8 +92,8 @@ namespace Tests
             var second = new CalculateServiceClient();
             Assert.Equal(15, first.GetData(7, 8));
             Assert.Equal(3, second.GetData(1, 2));
-            first.AddItem(5);
-            second.AddItem(4);
+            Assert.Equal(20, first.AddItem(5));
+            Assert.Equal(7, second.AddItem(4));
             service.WaitFor(Done, 2);
             Assert.Equal(1, service.Count("last addResult=20"));
             Assert.Equal(1, service.Count("last addResult=7"));

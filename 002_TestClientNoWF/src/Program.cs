@@ -15,8 +15,7 @@ namespace TestClientNoWF
             try
             {
                 Console.WriteLine("Enter second num : 30");
-                // AddItem is one-way, so no reply comes back; only send or channel errors reach
-                // the catch.
+                // AddItem waits for the running total; a refusal or a channel error reaches the catch.
                 myClient.AddItem(30);
                 // Keeps the console open until Enter is pressed.
                 Console.ReadLine();

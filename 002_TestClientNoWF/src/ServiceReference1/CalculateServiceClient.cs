@@ -11,8 +11,8 @@ namespace TestClientNoWF.ServiceReference1 {
             return base.Channel.GetData(xIn, yIn);
         }
         
-        public void AddItem(int zIn) {
-            base.Channel.AddItem(zIn);
+        public int AddItem(int zIn) {
+            return base.Channel.AddItem(zIn);
         }
     }
 }

@@ -7,7 +7,8 @@ namespace TestClientNoWF.ServiceReference1 {
         [return: System.ServiceModel.MessageParameterAttribute(Name="addResult")]
         int GetData(int xIn, int yIn);
         
-        [System.ServiceModel.OperationContractAttribute(IsOneWay=true, Action="http://tempuri.org/ICalculateService/AddItem")]
-        void AddItem(int zIn);
+        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/ICalculateService/AddItem", ReplyAction="http://tempuri.org/ICalculateService/AddItemResponse")]
+        [return: System.ServiceModel.MessageParameterAttribute(Name="addResult")]
+        int AddItem(int zIn);
     }
 }
