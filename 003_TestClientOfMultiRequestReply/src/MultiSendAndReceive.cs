@@ -32,7 +32,7 @@ namespace TestClientOfMultiRequestReply
             // start as x = 20 and y = 10.
             Send sendRequest1 = new Send
             {
-                ServiceContractName = (XName)"ICalculateService",
+                ServiceContractName = "ICalculateService",
                 Endpoint = endpoint,
                 OperationName = "GetData",
                 Content = new SendParametersContent
@@ -49,7 +49,7 @@ namespace TestClientOfMultiRequestReply
             // starts at 30.
             Send sendRequest2 = new Send
             {
-                ServiceContractName = (XName)"ICalculateService",
+                ServiceContractName = "ICalculateService",
                 Endpoint = endpoint,
                 OperationName = "AddItem",
                 Content = new SendParametersContent
