@@ -62,7 +62,7 @@ namespace testContextCorrelation
             sequence1.Activities.Add(receiveData);
             sequence1.Activities.Add(new WriteLine { Text = "receive request with two numbers" });
 
-            sequence1.Activities.Add(new WriteLine { Text = new InArgument<string>(aec => "x=" + x.Get(aec).ToString() + " y=" + y.Get(aec)) }); ;
+            sequence1.Activities.Add(new WriteLine { Text = new InArgument<string>(aec => "x=" + x.Get(aec).ToString() + " y=" + y.Get(aec)) });
 
             sequence1.Activities.Add(new Assign<int>()
             {
@@ -92,7 +92,7 @@ namespace testContextCorrelation
             sequence1.Activities.Add(receiveAddRequest);
             sequence1.Activities.Add(new WriteLine { Text = "receive request with one numbers" });
 
-            sequence1.Activities.Add(new WriteLine { Text = new InArgument<string>(aec => "z=" + z.Get(aec).ToString()) }); ;
+            sequence1.Activities.Add(new WriteLine { Text = new InArgument<string>(aec => "z=" + z.Get(aec).ToString()) });
 
             // Overwrites addResult with the running total, e.g. x=2, y=3 gives 5, then z=4 gives
             // 9. Int addition is unchecked by default, so a large total wraps.
