@@ -16,12 +16,12 @@ namespace testContextCorrelation
             MutliRequestReply mrr = new MutliRequestReply();
             // The workflow tree is built once and shared by every instance the host creates; each
             // client conversation gets its own copy of the variables.
-            WorkflowService helloworldService = new WorkflowService
+            WorkflowService addService = new WorkflowService
             {
                 Name = "AddService",
                 Body = mrr.GetInstance()
             };
-            var serviceHost = new WorkflowServiceHost(helloworldService);
+            var serviceHost = new WorkflowServiceHost(addService);
             try
             {
                 Console.WriteLine("Opening Service...");
